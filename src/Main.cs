@@ -52,7 +52,7 @@ public class Main : MonoBehaviour
     public Text CurrentFactText;
     public Text CurrentFactNumberText;
     private int _correctAnswersCount;
-    private string FactsUrl = "http://files.example/apps/facts/";
+    public string FactsUrl = "http://files.example/apps/facts/";
     public int StartingDownloadImageId = 11;
     public ShowAdOnStart AdScript;
     public GameObject FalseBtn;
