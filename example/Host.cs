@@ -47,7 +47,6 @@ public class Host
         Rate rate = null;
         rate = host.Button("rate", menu, () => rate.OpenMarketUrl()).AddComponent<Rate>();
         rate.AndroidPackageName = "com.example.factorfiction";
-        rate.AppleId = "0";
         main.StartOrResumePanel = Make("StartOrResumePanel", menu, false);
         host.Button("resume", main.StartOrResumePanel, main.OnResume);
         host.Button("again", main.StartOrResumePanel, main.OnStartAgain);
@@ -96,12 +95,9 @@ public class Host
         var root = Make("FakeFactFiction", null);
         var screen = host.FakeFactFiction = root.AddComponent<FakeFactFiction>();
         screen.FactImage = Make("FactImage", root).AddComponent<Image>();
-        screen.FactImage.sprite = Resources.Load<Sprite>("Facts/fact1");
-        screen.Fact2 = Resources.Load<Sprite>("Facts/fact2");
-        screen.Fact3 = Resources.Load<Sprite>("Facts/fact3");
-        screen.Fact4 = Resources.Load<Sprite>("Facts/fact4");
-        screen.Fact5 = Resources.Load<Sprite>("Facts/fact5");
-        screen.Fact6 = Resources.Load<Sprite>("Facts/fact6");
+        Sprite Art(int n) => Resources.Load<Sprite>("Facts/fact" + n);
+        screen.FactImage.sprite = Art(1);
+        (screen.Fact2, screen.Fact3, screen.Fact4, screen.Fact5, screen.Fact6) = (Art(2), Art(3), Art(4), Art(5), Art(6));
         screen.FactText = Label("FactText", root, "", "fact_1");
         screen.OneText = host.Button("fact", root, screen.OnFactClick, "OneText").GetComponent<TextLocalize>();
         screen.TwoText = host.Button("fiction", root, screen.OnFictionClick, "TwoText").GetComponent<TextLocalize>();

@@ -2,28 +2,27 @@
 // The store answers unpaid: a click fails, unless a test has made the next purchase complete.
 using System;
 
-namespace UnityEngine.Purchasing
+namespace UnityEngine.Purchasing;
+
+public enum PurchaseFailureReason { PaymentDeclined }
+
+public class Product
 {
-    public enum PurchaseFailureReason { PaymentDeclined }
+    public string transactionID;
+}
 
-    public class Product
+public class IAPButton : Component
+{
+    // Set by a test only.
+    public static bool CompleteNextPurchase;
+    public string productId;
+    public Action<Product> onPurchaseComplete;
+    public Action<Product, PurchaseFailureReason> onPurchaseFailed;
+
+    public void Click()
     {
-        public string transactionID;
-    }
-
-    public class IAPButton : Component
-    {
-        /// <summary>Set by a test only.</summary>
-        public static bool CompleteNextPurchase;
-        public string productId;
-        public Action<Product> onPurchaseComplete;
-        public Action<Product, PurchaseFailureReason> onPurchaseFailed;
-
-        public void Click()
-        {
-            if (CompleteNextPurchase) onPurchaseComplete(new Product { transactionID = productId + "-" + Guid.NewGuid() });
-            else onPurchaseFailed(new Product(), PurchaseFailureReason.PaymentDeclined);
-            CompleteNextPurchase = false;
-        }
+        if (CompleteNextPurchase) onPurchaseComplete(new Product { transactionID = productId + "-" + Guid.NewGuid() });
+        else onPurchaseFailed(new Product(), PurchaseFailureReason.PaymentDeclined);
+        CompleteNextPurchase = false;
     }
 }
