@@ -19,6 +19,7 @@ public class GameTests : IDisposable
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Directory.CreateDirectory(data).FullName);
         Console.SetOut(output);
+        CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
     }
 
     public void Dispose() => Directory.Delete(data, true);
