@@ -41,9 +41,9 @@ public class Main : MonoBehaviour
     public const string DialogTag = "dialog_tag";
     public const string MaxFactNumber = "max_fact_number";
     public FactInfo[] Facts;
-    public Color SuccessColor = new Color(65, 215, 65, 255);
-    public Color FailColor = new Color(207, 31, 77, 255);
-    public Color DefaultColor = new Color(50, 50, 50, 255);
+    public Color SuccessColor = new Color32(65, 215, 65, 255);
+    public Color FailColor = new Color32(207, 31, 77, 255);
+    public Color DefaultColor = new Color32(50, 50, 50, 255);
     public GameObject ImageFact;
     public GameObject HideQuestionObject;
     public GameObject DialogObject;
@@ -154,7 +154,9 @@ public class Main : MonoBehaviour
   
             var www = new WWW(url);
             yield return www;
-            File.WriteAllBytes(path, www.bytes);
+            if (string.IsNullOrEmpty(www.error))
+                File.WriteAllBytes(path, www.bytes);
+            www.Dispose();
         }
         yield return null;
     }
@@ -469,7 +471,9 @@ public class Main : MonoBehaviour
         var www = new WWW(url);
         yield return www;
 
-        sprite.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2());
+        if (string.IsNullOrEmpty(www.error))
+            sprite.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2());
+        www.Dispose();
     }
 
     void SetCurrentFactText(int number)

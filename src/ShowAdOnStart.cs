@@ -23,7 +23,7 @@ public class ShowAdOnStart : MonoBehaviour {
 	public IEnumerator ShowRewardedAd()
 	{
 		// Wait until the initialization is done AND the ad is loaded before showing.
-		while (!Advertisement.isInitialized || !Advertisement.IsReady())
+		while (!Advertisement.isInitialized || !Advertisement.IsReady("rewardedVideo"))
 			yield return new WaitForSeconds(0.5f);
 
 		ShowOptions options = new ShowOptions ();

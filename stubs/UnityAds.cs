@@ -18,7 +18,7 @@ public static class Advertisement
 
     public static bool isInitialized => true;
 
-    public static bool IsReady() => true;
+    public static bool IsReady(string placementId = null) => true;
 
     public static void Show() => Show("video", null);
 

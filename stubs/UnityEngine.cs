@@ -199,6 +199,11 @@ public record struct Vector3(float x, float y, float z);
 
 public record struct Color(float r, float g, float b, float a);
 
+public record struct Color32(byte r, byte g, byte b, byte a)
+{
+    public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+}
+
 public record struct Rect(float x, float y, float width, float height);
 
 public enum TextureFormat { ARGB32 }
@@ -300,10 +305,11 @@ public static class Application
     public static void OpenURL(string url) => Console.WriteLine("Open URL: " + url);
 }
 
-// Fetches its http or file:// URL when created; no bytes when the fetch fails, as with no network.
-public class WWW
+// Fetches its http or file:// URL when created; no bytes and an error when the fetch fails, as with no network.
+public class WWW : IDisposable
 {
     public byte[] bytes;
+    public string error;
 
     public WWW(string url)
     {
@@ -315,8 +321,11 @@ public class WWW
         {
             Debug.LogWarning("WWW " + url + ": " + e.Message);
             bytes = new byte[0];
+            error = e.Message;
         }
     }
+
+    public void Dispose() => bytes = null;
 
     public Texture2D texture => new Texture2D(0, 0, TextureFormat.ARGB32, false) { bytes = bytes };
 }

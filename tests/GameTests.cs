@@ -57,6 +57,16 @@ public class GameTests : IDisposable
     }
 
     [Fact]
+    public void AFailedDownloadSavesNoPicture()
+    {
+        Main.AllScenes.Clear();
+        var host = Host.Build();
+        host.Main.FactsUrl = new Uri(Path.Combine(data, "offline") + "/").AbsoluteUri;
+        host.Settle();
+        Assert.False(File.Exists(Path.Combine(data, "11.jpg")));
+    }
+
+    [Fact]
     public void NewGameShowsFactOneAndClosesTheFreeFactsWindow()
     {
         var host = Launch();
@@ -86,6 +96,7 @@ public class GameTests : IDisposable
         Assert.EndsWith("Sound: fail", output.ToString().Trim());
         Click(host, "next");
         Assert.Equal(0, Tagged(Main.DialogTag));
+        Assert.Equal(new Color(50 / 255f, 50 / 255f, 50 / 255f, 1), main.CurrentFactText.color);
         while (main.CurrentFactNumberText.text != "11") Click(host, "true", "next");
         var picture = main.ImageFact.GetComponent<Image>().sprite.texture;
         Assert.Equal("11", picture.name);
