@@ -436,9 +436,9 @@ public class Main : MonoBehaviour
 
         Sprite spriteToSet = null;
         image.sprite = null;
-        if (_currentImageId + 1 >= StartingDownloadImageId)
+        if (factNumber >= StartingDownloadImageId)
         {
-            var factNumberStr = (_currentImageId + 1).ToString();
+            var factNumberStr = factNumber.ToString();
             var path = Application.persistentDataPath + @"/" + factNumberStr + ".jpg";
 
             if (File.Exists(path))
